@@ -2,9 +2,7 @@ using System;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Dde.Topics.InternalTopics;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.SafetyEditor;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Core;
 

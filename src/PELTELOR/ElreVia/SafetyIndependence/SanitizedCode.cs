@@ -1,17 +1,16 @@
-namespace _3S.ElreVia.SafetyIndependence
+namespace PELTELOR.ElreVia.SafetyIndependence
 {
-    using _3S.ElreVia.Core;
-    using _3S.ElreVia.Core.ComponentModel;
-    using _3S.ElreVia.Core.Commands;
-    using _3S.ElreVia.Core.Components;
-    using _3S.ElreVia.Core.LanguageModel;
-    using _3S.ElreVia.Core.Objects;
-    using _3S.ElreVia.Core.OnlineHelp;
-    using _3S.ElreVia.Core.Views;
-    using _3S.ElreVia.DeviceObject;
-    using _3S.ElreVia.LegacyCrossReferenceView;
-    using _3S.ElreVia.Program;
-    using _3S.ElreVia.Safety;
+    using PELTELOR.ElreVia.Core;
+    using PELTELOR.ElreVia.Core.ComponentModel;
+    using PELTELOR.ElreVia.Core.Commands;
+    using PELTELOR.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.Core.LanguageModel;
+    using PELTELOR.ElreVia.Core.Objects;
+    using PELTELOR.ElreVia.Core.OnlineHelp;
+    using PELTELOR.ElreVia.Core.Views;
+    using PELTELOR.ElreVia.DeviceObject;
+    using PELTELOR.ElreVia.LegacyCrossReferenceView;
+    using PELTELOR.ElreVia.Safety;
     using System;
     using System.Collections.Generic;
     using System.Drawing;
@@ -405,20 +404,19 @@ namespace _3S.ElreVia.SafetyIndependence
     #endregion
 }
 
-namespace _3S.ElreVia.SafetyIndependence.SK2
+namespace PELTELOR.ElreVia.SafetyIndependence.SK2
 {
-    using _3S.ElreVia.Core;
-    using _3S.ElreVia.Core.ComponentModel;
-    using _3S.ElreVia.Core.Commands;
-    using _3S.ElreVia.Core.Components;
-    using _3S.ElreVia.Core.LanguageModel;
-    using _3S.ElreVia.Core.Objects;
-    using _3S.ElreVia.Core.OnlineHelp;
-    using _3S.ElreVia.Core.Views;
-    using _3S.ElreVia.DeviceObject;
-    using _3S.ElreVia.LegacyCrossReferenceView;
-    using _3S.ElreVia.Program;
-    using _3S.ElreVia.Safety;
+    using PELTELOR.ElreVia.Core;
+    using PELTELOR.ElreVia.Core.ComponentModel;
+    using PELTELOR.ElreVia.Core.Commands;
+    using PELTELOR.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.Core.LanguageModel;
+    using PELTELOR.ElreVia.Core.Objects;
+    using PELTELOR.ElreVia.Core.OnlineHelp;
+    using PELTELOR.ElreVia.Core.Views;
+    using PELTELOR.ElreVia.DeviceObject;
+    using PELTELOR.ElreVia.LegacyCrossReferenceView;
+    using PELTELOR.ElreVia.Safety;
     using System;
     using System.Collections.Generic;
     using System.Drawing;
@@ -745,7 +743,7 @@ namespace _3S.ElreVia.SafetyIndependence.SK2
             ILegacyCrossReferenceView legacyXRefViewSafety = viewBase as ILegacyCrossReferenceView; // cast is okay, since we know there is only this inheritance and signature is fixed
             if (legacyXRefViewSafety != null)
             {
-                legacyXRefViewSafety.ActivateCustomColor(_3S.ElreVia.Safety.CommonDefinitions.SafetyLightYellow);
+                legacyXRefViewSafety.ActivateCustomColor(PELTELOR.ElreVia.Safety.CommonDefinitions.SafetyLightYellow);
                 legacyXRefViewSafety.InitializeCustomTexts(Name, Description);
             }
             else
@@ -876,7 +874,7 @@ namespace _3S.ElreVia.SafetyIndependence.SK2
 
     #region SafetyDocumentCommandDeviceEditorFactorySelector
     [TypeGuid("{FDA8BEAC-08E4-40EB-9210-7E52B599F41A}")]
-    internal class SafetyDocumentCommandDeviceEditorFactorySelector : _3S.ElreVia.Core.Views.ICustomizedEditorViewFactorySelector
+    internal class SafetyDocumentCommandDeviceEditorFactorySelector : PELTELOR.ElreVia.Core.Views.ICustomizedEditorViewFactorySelector
     {
         internal static bool UseInternalBaseFactory { get; set; }
 
