@@ -136,8 +136,9 @@ namespace PELTELOR.ElreVia.Hosting
         }
 
         /// <summary>
-        /// The editor factory for an object type: the first of the editor factories that accept
-        /// it, after every editor factory selector has edited their list; empty when none is left.
+        /// The editor factory for an object type: of the editor factories that accept it, after
+        /// every editor factory selector has edited their list, the one registered last, so that a
+        /// plug-in's factory wins over the host's; empty when none is left.
         /// </summary>
         public Guid ChooseEditorFactory(Type objectType)
         {
@@ -147,7 +148,7 @@ namespace PELTELOR.ElreVia.Hosting
             {
                 selector.EditEditorViewFactoryList(factoryGuids, objectType, new Type[0]);
             }
-            return factoryGuids.FirstOrDefault();
+            return factoryGuids.LastOrDefault();
         }
 
         /// <summary>
