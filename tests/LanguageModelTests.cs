@@ -31,9 +31,7 @@ namespace SafetyIndependence.Tests
         public void LoadFinishedOfAnotherProjectScansNothing()
         {
             Plant p = new Plant(bLoad: false);
-            Project other = p.Host.Projects.Open(bPrimary: false);
-            p.Add(p.Add(Guid.Empty, new SafetyApplicationObject(), other), new LibraryManagerObject(), other);
-            p.Host.Objects.FinishLoad(other.Handle);
+            p.Host.Objects.FinishLoad(p.OpenOther(bModify: false).Project.Handle);
             Assert.Empty(p.Models);
         }
 
@@ -49,26 +47,20 @@ namespace SafetyIndependence.Tests
         public void RemovingAnObjectOfAnotherProjectLeavesTheManagerAlone()
         {
             Plant p = new Plant();
-            Project other = p.Host.Projects.Open(bPrimary: false);
-            Guid otherLib = p.Add(p.Add(Guid.Empty, new SafetyApplicationObject(), other), new LibraryManagerObject(), other);
-            p.Host.Objects.Modify(other.Handle, otherLib);
-            p.Host.Objects.Remove(other.Handle, otherLib);
-            Assert.Equal(new[] { p.SafetyLib, otherLib }, p.Models);
+            var other = p.OpenOther();
+            p.Host.Objects.Remove(other.Project.Handle, other.Lib);
+            Assert.Equal(new[] { p.SafetyLib, other.Lib }, p.Models);
         }
 
         [Fact]
         public void ClosingAnotherProjectRemovesItsModelsAndClosingThePrimaryOneAll()
         {
             Plant p = new Plant();
-            Project other = p.Host.Projects.Open(bPrimary: false);
-            Guid otherLib = p.Add(p.Add(Guid.Empty, new SafetyApplicationObject(), other), new LibraryManagerObject(), other);
-            p.Host.Objects.Modify(other.Handle, otherLib);
-            Project another = p.Host.Projects.Open(bPrimary: false);
-            Guid anotherLib = p.Add(p.Add(Guid.Empty, new SafetyApplicationObject(), another), new LibraryManagerObject(), another);
-            p.Host.Objects.Modify(another.Handle, anotherLib);
+            var other = p.OpenOther();
+            var another = p.OpenOther();
 
-            p.Host.Objects.CloseProject(other.Handle);
-            Assert.Equal(new[] { p.SafetyLib, anotherLib }, p.Models);
+            p.Host.Objects.CloseProject(other.Project.Handle);
+            Assert.Equal(new[] { p.SafetyLib, another.Lib }, p.Models);
 
             p.Host.Objects.CloseProject(p.H);
             Assert.Empty(p.Models);
@@ -78,15 +70,13 @@ namespace SafetyIndependence.Tests
         public void ClosingIsIgnoredWithoutALanguageModelOrForAnotherHandle()
         {
             Plant p = new Plant();
-            Project noModel = p.Host.Projects.Open(bPrimary: false, ProjectAttributes.None);
-            Guid noModelLib = p.Add(p.Add(Guid.Empty, new SafetyApplicationObject(), noModel), new LibraryManagerObject(), noModel);
-            p.Host.Objects.Modify(noModel.Handle, noModelLib);
+            var noModel = p.OpenOther(ProjectAttributes.None);
             Project other = p.Host.Projects.Open(bPrimary: false);
 
-            p.Host.Objects.CloseProject(noModel.Handle);
+            p.Host.Objects.CloseProject(noModel.Project.Handle);
             p.Host.Objects.BeginCloseProject(p.H);
             p.Host.Objects.EndCloseProject(other.Handle);
-            Assert.Equal(new[] { p.SafetyLib, noModelLib }, p.Models);
+            Assert.Equal(new[] { p.SafetyLib, noModel.Lib }, p.Models);
 
             p.Host.Objects.EndCloseProject(p.H);
             Assert.Empty(p.Models);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Hosting;
 using PELTELOR.ElreVia.SafetyIndependence;
 using Xunit;
@@ -45,6 +46,21 @@ namespace SafetyIndependence.Tests
         public Guid Add(Guid parentGuid, object obj, Project project = null)
         {
             return Host.Objects.Add((project ?? Project).Handle, parentGuid, obj.GetType().Name, obj);
+        }
+
+        /// <summary>
+        /// Opens another project holding a safety application with a libman; modifying the libman
+        /// puts its model.
+        /// </summary>
+        public (Project Project, Guid Lib) OpenOther(ProjectAttributes attributes = ProjectAttributes.ProvidesLanguageModel, bool bModify = true)
+        {
+            Project other = Host.Projects.Open(bPrimary: false, attributes);
+            Guid lib = Add(Add(Guid.Empty, new SafetyApplicationObject(), other), new LibraryManagerObject(), other);
+            if (bModify)
+            {
+                Host.Objects.Modify(other.Handle, lib);
+            }
+            return (other, lib);
         }
 
         public StandardCommand Original(Guid commandGuid) => (StandardCommand)Host.Commands.GetCommand(commandGuid);

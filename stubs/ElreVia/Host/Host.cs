@@ -11,7 +11,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.CrossReferenceView;
-using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Safety;
 
 namespace PELTELOR.ElreVia.Hosting

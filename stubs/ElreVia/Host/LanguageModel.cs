@@ -3,7 +3,6 @@
 // manager.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 

@@ -121,13 +121,11 @@ namespace PELTELOR.ElreVia.Hosting
 
         public void FinishLoad(int nProjectHandle)
         {
-            Project(nProjectHandle);
             ProjectLoadFinished?.Invoke(this, new ProjectLoadFinishedEventArgs(nProjectHandle));
         }
 
         public void Modify(int nProjectHandle, Guid objectGuid)
         {
-            GetMetaObjectStub(nProjectHandle, objectGuid);
             ObjectModified?.Invoke(this, new ObjectModifiedEventArgs(nProjectHandle, objectGuid));
         }
 
