@@ -658,7 +658,7 @@ namespace PELTELOR.ElreVia.SafetyIndependence
                 // Without an active application there is nothing to resolve, so the build goes on
                 // untouched.
                 if (appguid == Guid.Empty)
-                    return; ;
+                    return;
                 IMetaObjectStub mos = APEnvironment.ObjectMgr.GetMetaObjectStub(project.Handle, appguid);
                 // Only an active application that is a safety application object gets its library
                 // models forced in.

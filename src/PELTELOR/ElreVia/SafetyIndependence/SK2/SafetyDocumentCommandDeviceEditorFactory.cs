@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.SafetyIndependence.SK2
         {
             // A new logical device is made on each call only to read its runtime type; any type
             // assignable to it is accepted, and the embedded object types are not consulted.
-            return ((object)APEnvironment.CreateLogicalDevice()).GetType().IsAssignableFrom(objectType);
+            return APEnvironment.CreateLogicalDevice().GetType().IsAssignableFrom(objectType);
         }
 
         public static Guid TypeGuid 
